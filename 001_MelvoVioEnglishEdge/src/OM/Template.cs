@@ -1,0 +1,13 @@
+namespace MelvoVio.EnglishEdge.OM
+{
+	/// <summary>
+	/// Holds no members; constructing it has no effect.
+	/// </summary>
+	public class Template
+	{
+		public Template()
+		{
+		}
+
+	}
+}

@@ -1,0 +1,8 @@
+namespace MelvoVio.EnglishEdge.OM
+{
+	using System.Resources;
+
+	#region Assembly Attributes
+
+	#endregion Assembly Attributes
+}
