@@ -6,6 +6,7 @@ using Microsoft.WindowsCE.Forms;
 using MelvoVio.EnglishEdge.API;
 using MelvoVio.EnglishEdge.OM;
 using OpenNETCF.Windows.Forms;
+using Message = Microsoft.WindowsCE.Forms.Message;
 
 namespace MelvoVio.EnglishEdge.UI
 {

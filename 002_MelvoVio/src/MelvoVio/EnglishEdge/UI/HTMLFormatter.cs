@@ -110,7 +110,7 @@ namespace MelvoVio.EnglishEdge.UI
 		/// <summary>
 		/// test must not be null, since every row reads from it.
 		/// </summary>
-		public static string FormatSummary(Test test)
+		public static string FormatSummary(OM.Test test)
 		{
 			string objStr = "<html><body bgcolor=#F0FFF0 width=100%>";		
 			objStr += "<table border=0><tr><td width=60%></td><td></td></tr>";

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Microsoft.WindowsCE.Forms;
 using MelvoVio.EnglishEdge.OM;
-using MelvoVio.EnglishEdge.DL;
+using MelvoVio.EnglishEdge.DatabaseProvider;
 using MelvoVio.EnglishEdge.API;
 
 namespace MelvoVio.EnglishEdge.UI

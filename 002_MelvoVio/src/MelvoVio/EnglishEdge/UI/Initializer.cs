@@ -60,7 +60,7 @@ namespace MelvoVio.EnglishEdge.UI
 					{
 						if(!child.Attributes["id"].Value.Length.Equals(0))
 						{
-							Global.LastViewedCard = FlashCards.GetCardById(Convert.ToInt32(child.Attributes["id"].Value));
+							Global.LastViewedCard = OM.FlashCards.GetCardById(Convert.ToInt32(child.Attributes["id"].Value));
 						}
 						else
 						{

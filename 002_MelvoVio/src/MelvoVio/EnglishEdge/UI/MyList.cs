@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using Microsoft.WindowsCE.Forms;
 using MelvoVio.EnglishEdge.OM;
 using MelvoVio.EnglishEdge.API;
-using OpenNETCF.WindowsCE;
 using OpenNETCF.Win32;
 using OpenNETCF.Windows.Forms;
 
