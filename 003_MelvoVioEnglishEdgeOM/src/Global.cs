@@ -9,7 +9,7 @@ namespace MelvoVio.EnglishEdge.OM {
 		/// Directory of the executing assembly; every index file path is built by appending a file
 		/// name to it.
 		/// </summary>
-		private static string applicationPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+		private static string applicationPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 		/// <summary>
 		/// Stays null until InitializeList runs, and each call replaces it with a fresh list.
 		/// </summary>

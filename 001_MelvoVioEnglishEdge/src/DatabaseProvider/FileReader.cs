@@ -26,7 +26,7 @@ namespace MelvoVio.EnglishEdge.DatabaseProvider
 
         protected ArrayList delimiters = new ArrayList();
         
-        protected Encoding fileEncoding = Encoding.Default;
+        protected Encoding fileEncoding = Encoding.GetEncoding(1252);
 
         protected int lastReadByteCount = 0;
 
