@@ -134,8 +134,8 @@ namespace MelvoVio.EnglishEdge.OM {
 
 		public void BufferCards() {
 			string responseXml;
-			// Next(1, CardCount) yields 1 to CardCount-1; for 100 cards that is 1 to 99.
-			int Id = random.Next(1, FlashCards.CardCount);
+			// Next(1, CardCount + 1) yields 1 to CardCount; for 100 cards that is 1 to 100.
+			int Id = random.Next(1, FlashCards.CardCount + 1);
 			responseXml = FlashCards.FlashCardReader.GetCardById(Id);
 			this.Add(Deserialize(responseXml));
 		}
@@ -148,9 +148,9 @@ namespace MelvoVio.EnglishEdge.OM {
 				// At the end of the cache a fresh card is drawn, redrawing while the id is already
 				// cached. Otherwise the position moves forward through cards seen before.
 				if(currentCard == this.Count) {
-					int Id = random.Next(1, FlashCards.CardCount);
+					int Id = random.Next(1, FlashCards.CardCount + 1);
 					while(Contains(Id)) {
-						Id = random.Next(1, FlashCards.CardCount);
+						Id = random.Next(1, FlashCards.CardCount + 1);
 					}
 					responseXml = FlashCards.FlashCardReader.GetCardById(Id);
 					this.Add(Deserialize(responseXml));

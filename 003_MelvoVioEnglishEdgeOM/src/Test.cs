@@ -218,12 +218,12 @@ namespace MelvoVio.EnglishEdge.OM {
 
 		//Gets a new question.
 		private Question GetNewQuestion() {
-			// Next(n) yields 0 to n-1, so a pool of 200 gives ids 0 to 199. Ids already in the
-			// list are redrawn.
-			int cardId = random.Next(this.QuestionPoolCount);
+			// Next(1, n + 1) yields 1 to n, so a pool of 200 gives ids 1 to 200. Ids already in
+			// the list are redrawn.
+			int cardId = random.Next(1, this.QuestionPoolCount + 1);
 			lock(questionList) {
 				while(questionList.Contains(cardId)) {
-					cardId = random.Next(this.QuestionPoolCount);
+					cardId = random.Next(1, this.QuestionPoolCount + 1);
 				}
 			}
 			string responseXml = testReader.GetCardById(cardId);

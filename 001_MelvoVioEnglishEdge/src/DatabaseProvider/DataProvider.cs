@@ -270,8 +270,11 @@ namespace MelvoVio.EnglishEdge.DatabaseProvider
                     lastBaseOffset = baseOffset;
                 }
 
-                //If ID does belong to last base char
-                if (PrimaryEOF)
+                if (!IsSecondaryOpen)
+                    OpenSecondary();
+
+                //If ID does belong to last base char: the loop ran to the end without a break
+                if (PrimaryEOF && baseOffset.Equals(lastBaseOffset))
                     baseOffset = secondaryFile.Length;
 
                 // Id is beyond the total card count.
@@ -279,11 +282,10 @@ namespace MelvoVio.EnglishEdge.DatabaseProvider
                     return null; //ID out of range
 
                 ClosePrimary();
-                if (!IsSecondaryOpen)
-                    OpenSecondary();
 
-                //If ID belongs to highest ID of that base char
-                if (Id.Equals(cursorId))
+                //If ID belongs to highest ID of that base char, unless that is the last card of
+                //the file, which the backward read below reaches from the end
+                if (Id.Equals(cursorId) && baseOffset < secondaryFile.Length)
                 {
                     secondaryFile.Position = baseOffset;
                     secondaryFile.ReadLine();
@@ -303,11 +305,12 @@ namespace MelvoVio.EnglishEdge.DatabaseProvider
                 // forward from the block start, backward from the next block's start, or from the
                 // current position. With block ids 21..30 and Id 23, forward takes 3 reads and
                 // backward takes 8. Ties go to the earlier candidate because the comparisons are
-                // strict.
+                // strict. The reader sits just after card cardId, so going back from there, as
+                // for the same id, takes one reverse read more than the distance.
                 bool readForward=true;
                 long numberToJumpForward = Id - (cursorId - numberOfEntries);
                 long numberToJumpBackward = cursorId + 1 - Id;
-                long numberToJumpFromCurrentPosition = Id - cardId;
+                long numberToJumpFromCurrentPosition = Id > cardId ? Id - cardId : Id - cardId - 1;
                 long baseIDjumpOffset = 0;
 
                 long minValue = Int64.MaxValue;
