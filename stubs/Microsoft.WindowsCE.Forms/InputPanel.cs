@@ -1,9 +1,9 @@
 // Stand-in for the phone's Microsoft.WindowsCE.Forms assembly: the soft input panel. There is
-// no soft keyboard here, so the visible desktop is the primary screen's working area.
+// no soft keyboard here, and the forms keep the phone's size whatever the screen, so the visible
+// desktop is the phone's: its 240x320 screen less the title bar and the soft-key bar.
 using System;
 using System.ComponentModel;
 using System.Drawing;
-using System.Windows.Forms;
 
 namespace Microsoft.WindowsCE.Forms
 {
@@ -26,7 +26,7 @@ namespace Microsoft.WindowsCE.Forms
 
 		public Rectangle VisibleDesktop
 		{
-			get {return Screen.PrimaryScreen.WorkingArea;}
+			get {return new Rectangle(0, 26, 240, 268);}
 		}
 	}
 }

@@ -45,6 +45,9 @@ namespace MelvoVio.EnglishEdge.UI
 			return (Form)forms[name];
 		}
 
+		/// <summary>
+		/// The form takes the keyboard too, which hands it to the control that last had it.
+		/// </summary>
 		public void ShowWindow(string name, CurrentWindow current)
 		{
 			Form form = GetWindow(name);
@@ -52,6 +55,7 @@ namespace MelvoVio.EnglishEdge.UI
 			form.Show();
 			form.BringToFront();
 			form.Activate();
+			form.Focus();
 		}
 
 		public void CloseWindow(string name)
