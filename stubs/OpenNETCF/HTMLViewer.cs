@@ -1,7 +1,8 @@
 // Stand-in for the phone's HTML control (OpenNETCF.Windows.Forms.HTMLViewer), not a renderer:
 // it shows the page's text line by line (table rows, paragraphs and line breaks start a line,
-// tags are left out), scrolls when the text doesn't fit, and raises HotSpotClick with the href
-// of a clicked link. A font colour given in a line colours that line.
+// tags are left out) and scrolls when the text doesn't fit. A line that holds a link is
+// underlined, and clicking it raises HotSpotClick with the link's href. A font colour given in a
+// line colours that line.
 using System;
 using System.Drawing;
 using System.Net;
@@ -25,8 +26,6 @@ namespace OpenNETCF.Windows.Forms
 
 		private string line;
 		private Color lineColor;
-		private System.Collections.ArrayList links;
-		private int linkStart;
 		private string href;
 		private int top;
 
@@ -71,16 +70,7 @@ namespace OpenNETCF.Windows.Forms
 					bool closing = m.Groups[1].Length > 0;
 					if(tag == "tr" || tag == "p" || tag == "br" || tag == "hr") EndLine();
 					else if(tag == "td" && !closing && line.Length > 0 && !line.EndsWith(" ")) line += " ";
-					else if(tag == "a" && !closing)
-					{
-						linkStart = line.Length;
-						href = Attribute(m.Groups[3].Value, "href");
-					}
-					else if(tag == "a" && href != null)
-					{
-						links.Add(new LinkLabel.Link(linkStart, line.Length - linkStart, href));
-						href = null;
-					}
+					else if(tag == "a" && !closing && href == null) href = Attribute(m.Groups[3].Value, "href");
 					else if(tag == "font" && !closing)
 					{
 						string color = Attribute(m.Groups[3].Value, "color");
@@ -103,7 +93,7 @@ namespace OpenNETCF.Windows.Forms
 		{
 			line = string.Empty;
 			lineColor = ForeColor;
-			links = new System.Collections.ArrayList();
+			href = null;
 		}
 
 		private void EndLine()
@@ -111,25 +101,28 @@ namespace OpenNETCF.Windows.Forms
 			string text = line.TrimEnd();
 			if(text.Length > 0)
 			{
-				LinkLabel label = new LinkLabel();
-				int width = ClientSize.Width - SystemInformation.VerticalScrollBarWidth;
-				label.Font = Font;
+				Label label = new Label();
+				int width = ClientSize.Width - SystemInformation.VerticalScrollBarWidth - 2;
+				Controls.Add(label);
 				label.ForeColor = lineColor;
 				label.Text = text;
-				label.Links.Clear();
-				foreach(LinkLabel.Link link in links) label.Links.Add(link);
-				label.LinkClicked += new LinkLabelLinkClickedEventHandler(Label_LinkClicked);
-				label.Bounds = new Rectangle(2, top + AutoScrollPosition.Y, width - 2,
-					TextRenderer.MeasureText(text, Font, new Size(width - 2, 0), TextFormatFlags.WordBreak).Height + 2);
+				label.Bounds = new Rectangle(2, top + AutoScrollPosition.Y, width,
+					TextRenderer.MeasureText(text, Font, new Size(width, 0), TextFormatFlags.WordBreak).Height + 2);
+				if(href != null)
+				{
+					label.Font = new Font(Font, Font.Style | FontStyle.Underline);
+					label.Cursor = Cursors.Hand;
+					label.Tag = href;
+					label.Click += new EventHandler(Label_Click);
+				}
 				top += label.Height;
-				Controls.Add(label);
 			}
 			StartLine();
 		}
 
-		private void Label_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+		private void Label_Click(object sender, EventArgs e)
 		{
-			if(HotSpotClick != null) HotSpotClick(this, new HotSpotClickEventArgs((string)e.Link.LinkData));
+			if(HotSpotClick != null) HotSpotClick(this, new HotSpotClickEventArgs((string)((Label)sender).Tag));
 		}
 	}
 }
