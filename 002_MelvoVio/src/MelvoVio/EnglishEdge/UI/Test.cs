@@ -509,14 +509,17 @@ namespace MelvoVio.EnglishEdge.UI
                 Cursor.Current = Cursors.Default;
 
                 MelvoVio.EnglishEdge.OM.Test test = stateBag.EndTest();
-                // A summary is shown only if at least one question was fetched. The form closes
-                // either way.
+                // A summary is shown only if at least one question was fetched; it ends the test
+                // when it closes. Without one the test ends here, which frees its word files for
+                // the next test. The form closes either way.
                 if (test != null)
                     if (test.CurrentQuestionNumber != 0)
                     {
                         WindowManager.Windows.NewWindow(new SummaryReport(test));
                         WindowManager.Windows.ShowWindow("SummaryReport", CurrentWindow.SummaryReport);
                     }
+                    else
+                        test.EndTest();
 
                 WindowManager.Windows.CloseWindow("Test");
             }
