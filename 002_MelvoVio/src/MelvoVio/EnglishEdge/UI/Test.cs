@@ -887,7 +887,8 @@ namespace MelvoVio.EnglishEdge.UI
                 }
 
                 // At zero the clock is clamped and the timer halted before the finish handler
-                // runs, so the finish handler is not raised twice.
+                // runs, so the finish handler is not raised twice. That handler closes the form,
+                // so no tick follows it.
                 if (this.timeLeft <= 0 && test.TimedTest)
                 {
                     this.timeLeft = 0;
@@ -895,7 +896,7 @@ namespace MelvoVio.EnglishEdge.UI
                     if (this.testFinishedEvent != null)
                         this.parent.Invoke(this.testFinishedEvent);
                 }
-                if (this.timerTickEvent != null)
+                else if (this.timerTickEvent != null)
                     this.parent.Invoke(this.timerTickEvent);
                 
                 lock (this.timerTicking)
