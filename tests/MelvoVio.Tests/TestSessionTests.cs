@@ -52,6 +52,30 @@ namespace MelvoVio.Tests
 		}
 
 		[Fact]
+		public void TheClockEndsATimedTestWhenTimeRunsOut()
+		{
+			TestForm form = new TestForm(TestType.Antonym);
+			WindowManager.Windows.NewWindow(form);
+			WindowManager.Windows.ShowWindow("Test", CurrentWindow.Test);
+			Ui.Get<ComboBox>(form, "comboBoxTimerSettings").SelectedIndex = 1;
+			Ui.Click(form, "MenuItemLeft_Click");
+			object state = Ui.Get<object>(form, "stateBag");
+			Assert.Equal(5, state.GetType().GetProperty("TestDuration").GetValue(state));
+			// Two seconds before the end of the five minutes.
+			state.GetType().GetField("timeLeft", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(state, 2);
+			for (int i = 0; i < 100 && !form.IsDisposed; i++)
+			{
+				ApplicationEx.DoEvents();
+				System.Threading.Thread.Sleep(100);
+			}
+			Assert.True(form.IsDisposed);
+			Assert.Equal("Test Over!", Ui.Text(form, "labelTestFinished"));
+			SummaryReport summary = (SummaryReport)WindowManager.Windows.GetWindow("SummaryReport");
+			Assert.Equal(300, Ui.Get<TestSession>(summary, "test").TimeTaken);
+			WindowManager.Windows.CloseWindow("SummaryReport");
+		}
+
+		[Fact]
 		public void TheDetailReportMarksEachQuestionAndColoursTheRightOptionAndAWrongPick()
 		{
 			TestSession test = Taken(TestType.Synonym);
