@@ -34,7 +34,11 @@ typedef struct {
 } MSG;
 
 static MonoMethod *startLoop, *getMessage, *peekMessage, *translateMessage, *dispatchMessage,
-	*postQuitMessage, *grabInfo, *currentThread;
+	*postQuitMessage, *grabInfo, *currentThread, *currentMWFThread, *setContext;
+static MonoClass *applicationContext;
+
+/* Whether the thread has an ApplicationContext: Mono fires its Windows Forms timers only then. */
+static __thread int hasContext;
 
 /* A message that PeekMessage took without PM_REMOVE, for the thread's next call. */
 static __thread int pending;
@@ -42,10 +46,16 @@ static __thread SystemMessage pendingMessage;
 
 static void init(void)
 {
-	MonoClass *xplatUI, *thread;
+	MonoClass *xplatUI, *thread, *mwfThread;
+	MonoImage *forms;
 	if (startLoop)
 		return;
-	xplatUI = mono_class_from_name(mono_image_loaded("System.Windows.Forms"), "System.Windows.Forms", "XplatUI");
+	forms = mono_image_loaded("System.Windows.Forms");
+	xplatUI = mono_class_from_name(forms, "System.Windows.Forms", "XplatUI");
+	mwfThread = mono_class_from_name(forms, "System.Windows.Forms", "Application/MWFThread");
+	applicationContext = mono_class_from_name(forms, "System.Windows.Forms", "ApplicationContext");
+	currentMWFThread = mono_class_get_method_from_name(mwfThread, "get_Current", 0);
+	setContext = mono_class_get_method_from_name(mwfThread, "set_Context", 1);
 	thread = mono_class_from_name(mono_get_corlib(), "System.Threading", "Thread");
 	currentThread = mono_class_get_method_from_name(thread, "get_CurrentThread", 0);
 	getMessage = mono_class_get_method_from_name(xplatUI, "GetMessage", 5);
@@ -58,22 +68,29 @@ static void init(void)
 }
 
 /* A managed exception is raised again in the caller. */
-static MonoObject *invoke(MonoMethod *method, void **args)
+static MonoObject *invoke(MonoMethod *method, void *object, void **args)
 {
 	MonoObject *exception = NULL;
-	MonoObject *result = mono_runtime_invoke(method, NULL, args, &exception);
+	MonoObject *result = mono_runtime_invoke(method, object, args, &exception);
 	if (exception)
 		mono_raise_exception((MonoException *)exception);
 	return result;
 }
 
-/* The calling thread's queue, from Thread.CurrentThread (mono_thread_current aborts here). */
+/* The calling thread's queue, from Thread.CurrentThread (mono_thread_current aborts here);
+ * the thread first gets an ApplicationContext with no main form, so its timers tick in GetMessage. */
 static MonoObject *queue(void)
 {
 	void *args[1];
 	init();
-	args[0] = invoke(currentThread, NULL);
-	return invoke(startLoop, args);
+	if (!hasContext) {
+		args[0] = mono_object_new(mono_domain_get(), applicationContext);
+		mono_runtime_object_init(args[0]);
+		invoke(setContext, invoke(currentMWFThread, NULL, NULL), args);
+		hasContext = 1;
+	}
+	args[0] = invoke(currentThread, NULL, NULL);
+	return invoke(startLoop, NULL, args);
 }
 
 /* Returns 0 for WM_QUIT; idle wake-ups are passed over, so it blocks until a message comes. */
@@ -89,7 +106,7 @@ int GetMessageW(SystemMessage *msg, void *hWnd, int min, int max)
 	do {
 		void *args[5] = { queue(), &m, &hWnd, &min, &max };
 		memset(&m, 0, sizeof m);
-		result = *(MonoBoolean *)mono_object_unbox(invoke(getMessage, args));
+		result = *(MonoBoolean *)mono_object_unbox(invoke(getMessage, NULL, args));
 	} while (result && m.m.message == WM_ENTERIDLE && m.m.hwnd == NULL);
 	*msg = m.m;
 	return result;
@@ -103,7 +120,7 @@ int PeekMessage(SystemMessage *msg, void *hWnd, int min, int max, unsigned flags
 		unsigned remove = PM_REMOVE;
 		void *args[6] = { queue(), &m, &hWnd, &min, &max, &remove };
 		memset(&m, 0, sizeof m);
-		if (!*(MonoBoolean *)mono_object_unbox(invoke(peekMessage, args)) && m.m.message != WM_QUIT)
+		if (!*(MonoBoolean *)mono_object_unbox(invoke(peekMessage, NULL, args)) && m.m.message != WM_QUIT)
 			return 0;
 		if (m.m.message == WM_ENTERIDLE && m.m.hwnd == NULL)
 			return 0;
@@ -121,7 +138,7 @@ int TranslateMessage(SystemMessage *msg)
 	MSG m = { *msg, NULL };
 	void *args[1] = { &m };
 	init();
-	return *(MonoBoolean *)mono_object_unbox(invoke(translateMessage, args));
+	return *(MonoBoolean *)mono_object_unbox(invoke(translateMessage, NULL, args));
 }
 
 int DispatchMessage(SystemMessage *msg)
@@ -129,14 +146,14 @@ int DispatchMessage(SystemMessage *msg)
 	MSG m = { *msg, NULL };
 	void *args[1] = { &m };
 	init();
-	return (int)*(intptr_t *)mono_object_unbox(invoke(dispatchMessage, args));
+	return (int)*(intptr_t *)mono_object_unbox(invoke(dispatchMessage, NULL, args));
 }
 
 void PostQuitMessage(int exitCode)
 {
 	void *args[1] = { &exitCode };
 	init();
-	invoke(postQuitMessage, args);
+	invoke(postQuitMessage, NULL, args);
 }
 
 /* The window that holds the capture. */
@@ -147,6 +164,6 @@ void *GetCapture(void)
 	int32_t area[4];
 	void *args[3] = { &handle, &confined, area };
 	init();
-	invoke(grabInfo, args);
+	invoke(grabInfo, NULL, args);
 	return handle;
 }
