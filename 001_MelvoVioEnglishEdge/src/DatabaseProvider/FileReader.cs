@@ -44,9 +44,9 @@ namespace MelvoVio.EnglishEdge.DatabaseProvider
                         throw new Exception("Buffer size unspecified!");
 
                     Position = offset;
-                    Read(buffer, 0, buffer.Length);
+                    int readCount = Read(buffer, 0, buffer.Length);
 
-                    return fileEncoding.GetString(buffer, 0, buffer.Length);
+                    return fileEncoding.GetString(buffer, 0, readCount);
                 }
                 else
                     return ReadToken();
@@ -153,9 +153,9 @@ namespace MelvoVio.EnglishEdge.DatabaseProvider
 
             int readByteCount = 0;
 
-            // Reads one character's maximum byte width per step and checks only the first decoded
-            // char against the delimiters.
-            byte[] data = new byte[fileEncoding.GetMaxByteCount(1)];
+            // Reads one byte per step, so every byte is checked against the delimiters: the files
+            // are in a single-byte code page and their offsets count bytes.
+            byte[] data = new byte[1];
 
             while (!EOF)
             {
@@ -179,7 +179,7 @@ namespace MelvoVio.EnglishEdge.DatabaseProvider
 
             int readByteCount = 0;
 
-            byte[] data = new byte[fileEncoding.GetMaxByteCount(1)];
+            byte[] data = new byte[1];
 
             string character=null;
             while (!EOF)
@@ -224,8 +224,8 @@ namespace MelvoVio.EnglishEdge.DatabaseProvider
         public string Read(int length)
         {
             byte[] buffer = new byte[length];
-            Read(buffer, 0, buffer.Length);
-            return fileEncoding.GetString(buffer, 0, buffer.Length);
+            int readCount = Read(buffer, 0, buffer.Length);
+            return fileEncoding.GetString(buffer, 0, readCount);
         }
 
         public string ReadToken()
@@ -257,7 +257,8 @@ namespace MelvoVio.EnglishEdge.DatabaseProvider
         {
             string line = string.Empty;
 
-            byte[] data = new byte[fileEncoding.GetMaxByteCount(1)];
+            // One byte per step, as the reader moves back one byte each time.
+            byte[] data = new byte[1];
             bool before_n = true;
 
             while (Position - 1 >= MinPosition)
