@@ -219,6 +219,7 @@ namespace MelvoVio.EnglishEdge.DatabaseProvider
                 {
                     cardId = pos + 1;
                     long offset = Convert.ToInt64(fields[1]);
+                    ClosePrimary();
                     return GetCardByOffset(offset);
                 }
 
@@ -383,12 +384,15 @@ namespace MelvoVio.EnglishEdge.DatabaseProvider
 
         /// <summary>
         /// cardId is raised before reading so Serialize writes the new id. It is rolled back only
-        /// when Serialize returns null.
+        /// when Serialize returns null. After the last card this returns null and cardId stays.
         /// </summary>
         public string GetNextCard()
         {
             if (!IsSecondaryOpen)
                 OpenSecondary();
+
+            if (SecondaryEOF)
+                return null;
 
             cardId++;
             string value = GetCardByOffset(secondaryFile.Position);
