@@ -110,7 +110,7 @@ namespace MelvoVio.EnglishEdge.OM {
 
 		public bool Contains(int cardId) {
 			foreach(Card Card in this) {
-				if(Card.CardId == cardId) {
+				if(Card != null && Card.CardId == cardId) {
 					return true;
 				}
 			}
@@ -146,10 +146,11 @@ namespace MelvoVio.EnglishEdge.OM {
 
 			if(isRandom == true) {
 				// At the end of the cache a fresh card is drawn, redrawing while the id is already
-				// cached. Otherwise the position moves forward through cards seen before.
+				// cached, until the cache holds as many cards as there are; ids repeat after that,
+				// as BufferCards' do. Otherwise the position moves forward through cards seen before.
 				if(currentCard == this.Count) {
 					int Id = random.Next(1, FlashCards.CardCount + 1);
-					while(Contains(Id)) {
+					while(Contains(Id) && this.Count < FlashCards.CardCount) {
 						Id = random.Next(1, FlashCards.CardCount + 1);
 					}
 					responseXml = FlashCards.FlashCardReader.GetCardById(Id);
@@ -173,8 +174,8 @@ namespace MelvoVio.EnglishEdge.OM {
 			Card Card = null;
 
 			if(isRandom == true) {
-				// On the first card this returns null and the position stays put.
-				if(currentCard == 1) {
+				// On the first card, or before any, this returns null and the position stays put.
+				if(currentCard <= 1) {
 					return Card;
 				}
 				else {
@@ -190,10 +191,11 @@ namespace MelvoVio.EnglishEdge.OM {
 
 		/// <summary>
 		/// Because the reader is static, this ends reading for every FlashCards instance; the next
-		/// access reopens the files.
+		/// access reopens the files. With no reader open there is nothing to close.
 		/// </summary>
 		public void EndSession() {
-			flashCardReader.Close();
+			if(flashCardReader != null)
+				flashCardReader.Close();
 			flashCardReader = null;
 			Clear();
 		}

@@ -219,10 +219,10 @@ namespace MelvoVio.EnglishEdge.OM {
 		//Gets a new question.
 		private Question GetNewQuestion() {
 			// Next(1, n + 1) yields 1 to n, so a pool of 200 gives ids 1 to 200. Ids already in
-			// the list are redrawn.
+			// the list are redrawn while the list is smaller than the pool.
 			int cardId = random.Next(1, this.QuestionPoolCount + 1);
 			lock(questionList) {
-				while(questionList.Contains(cardId)) {
+				while(questionList.Contains(cardId) && questionList.Count < this.QuestionPoolCount) {
 					cardId = random.Next(1, this.QuestionPoolCount + 1);
 				}
 			}
