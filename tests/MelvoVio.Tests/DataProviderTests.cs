@@ -51,6 +51,16 @@ namespace MelvoVio.Tests
 			Assert.Equal("café", reader.ReadLineReverse(true));
 			Assert.Equal(6, reader.Position);
 			reader.Close();
+
+			// An encoding of several bytes a character still steps one byte at a time.
+			reader = new FileReader(Write("u.txt", "ab\r\ncd\r\n"));
+			reader.FileEncoding = Encoding.UTF8;
+			Assert.Equal("ab", reader.ReadLine());
+			Assert.Equal("cd", reader.ReadLine());
+			Assert.Equal("cd", reader.ReadLineReverse(false));
+			Assert.Equal("ab", reader.ReadLineReverse(true));
+			Assert.Equal(4, reader.Position);
+			reader.Close();
 		}
 
 		[Fact]
@@ -82,6 +92,8 @@ namespace MelvoVio.Tests
 			Assert.Equal(Card(5), reader.GetPreviousCard());
 			Assert.Equal(Card(6), reader.GetNextCard());
 			Assert.Equal(Card(7), reader.GetNextCard());
+			Assert.Null(reader.GetNextCard());
+			Assert.Equal(Card(6), reader.GetPreviousCard());
 		}
 
 		[Fact]

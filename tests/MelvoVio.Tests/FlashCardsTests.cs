@@ -57,6 +57,10 @@ namespace MelvoVio.Tests
 			Assert.Equal("yield", Ui.Text(form, "labelWord"));
 			Assert.Equal("55/57", Ui.Text(form, "labelCount"));
 			Ui.Click(form, "MenuItemHome_Click");
+			// A close message after Home ends the ended session again and keeps the card stored.
+			Microsoft.WindowsCE.Forms.Message close = Microsoft.WindowsCE.Forms.Message.Create(System.IntPtr.Zero, 0x10, System.IntPtr.Zero, System.IntPtr.Zero);
+			form.PreFilterMessage(ref close);
+			Assert.Equal(55, Global.LastViewedCard.CardId);
 			form.Dispose();
 		}
 
@@ -71,6 +75,7 @@ namespace MelvoVio.Tests
 			Assert.Equal("banal", session.GetNextCard().Text);
 			Assert.Equal("zenith", FlashCardsSession.GetCardById(57).Text);
 			session.EndSession();
+			new FlashCardsSession().EndSession();
 		}
 
 		[Fact]
@@ -92,6 +97,14 @@ namespace MelvoVio.Tests
 			Assert.Equal(seen[0], session.GetPreviousCard().CardId);
 			Assert.Null(session.GetPreviousCard());
 			Assert.Equal(seen[1], session.GetNextCard().CardId);
+
+			// Once every card has been drawn, ids repeat; a card that could not be read is passed over.
+			while (session.CurrentCard <= FlashCardsSession.CardCount)
+				Assert.NotNull(session.GetNextCard());
+			session.Add(null);
+			Assert.Null(session.GetNextCard());
+			Assert.NotNull(session.GetNextCard());
+			session.EndSession();
 		}
 
 		[Fact]
