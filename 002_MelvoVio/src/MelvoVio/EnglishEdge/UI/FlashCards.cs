@@ -606,8 +606,8 @@ namespace MelvoVio.EnglishEdge.UI
 		{
 			try
 			{	
-                // At card 1 nothing happens, matching the disabled Previous item.
-                if (stateBag.Card.CardId.Equals(1))
+                // At serial card 1 nothing happens, matching the disabled Previous item.
+                if (stateBag.FlashCards.IsRandom.Equals(false) && stateBag.Card.CardId.Equals(1))
 				{
 					return;
 				}
@@ -758,6 +758,7 @@ namespace MelvoVio.EnglishEdge.UI
                 else
                 {
                     flashCards = null;
+                    Cursor.Current = Cursors.Default;
                 }
 			}
 			catch
@@ -1050,8 +1051,8 @@ namespace MelvoVio.EnglishEdge.UI
             /// </summary>
             public void EndSession()
             {
-                // set the last viewed card
-                if (this.flashCards.IsRandom.Equals(false))
+                // set the last viewed card; a session already ended has none to store
+                if (this.flashCards != null && this.flashCards.IsRandom.Equals(false))
                 {
                     // Only a serial position is remembered. Random sessions do not resume.
                     MelvoVio.EnglishEdge.OM.Global.LastViewedCard = card;
@@ -1085,7 +1086,8 @@ namespace MelvoVio.EnglishEdge.UI
                     // Polls every 10 ms until the buffering thread reports it has stopped. If no
                     // thread was started, threadRunning is already "false" and the loop exits at
                     // once. Because the thread checks the abort flag before each BufferCards call,
-                    // the wait lasts at most one BufferCards call.
+                    // the wait lasts at most one BufferCards call. The sleep is outside the lock,
+                    // which the thread needs to clear its flag.
                     while (true)
                     {
                         lock (this.threadRunning)
@@ -1094,8 +1096,8 @@ namespace MelvoVio.EnglishEdge.UI
                             {
                                 break;
                             }
-                            Thread.Sleep(10);
                         }
+                        Thread.Sleep(10);
                     }
 
                     // free the buffer
