@@ -117,6 +117,22 @@ namespace MelvoVio.Tests
 		}
 
 		[Fact]
+		public void StartWithWordFilesThatCannotBeReadLeavesSubmitToTheUser()
+		{
+			string index = System.IO.Path.Combine(Global.ApplicationPath, "SynonymsIndexer.txt");
+			using (new System.IO.FileStream(index, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.None))
+			{
+				TestForm form = new TestForm(TestType.Synonym);
+				WindowManager.Windows.NewWindow(form);
+				Ui.Click(form, "MenuItemLeft_Click");
+				Assert.Equal("Submit", Ui.Get<MenuItem>(form, "menuItemLeft").Text);
+				Assert.True(Ui.Get<MenuItem>(form, "menuItemLeft").Enabled);
+				Ui.Click(form, "MenuItemEndTest_Click");
+				Assert.True(form.IsDisposed);
+			}
+		}
+
+		[Fact]
 		public void AfterACancelledTestTheTestFormTakesAnAnswerFromADigitOrAClickOnItsNumber()
 		{
 			TestForm cancelled = new TestForm(TestType.Synonym);

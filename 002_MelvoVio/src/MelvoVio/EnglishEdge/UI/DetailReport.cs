@@ -564,7 +564,14 @@ namespace MelvoVio.EnglishEdge.UI
 							break;
 						}
 					}
-					lock (this.test)
+					// Dispose may null the field after the check above, so the lock is taken on
+					// the test as it was read, and the null check inside sees Dispose's change.
+					MelvoVio.EnglishEdge.OM.Test current = this.test;
+					if (current == null)
+					{
+						break;
+					}
+					lock (current)
 					{
 						if (this.test != null)
 						{

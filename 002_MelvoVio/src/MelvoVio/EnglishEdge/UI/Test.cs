@@ -46,6 +46,7 @@ namespace MelvoVio.EnglishEdge.UI
         private ComboBox comboBoxQuestionsSettings;
         private Label labelQuestionsSettings;
         private bool controlKey = false;
+        private bool retryingFetch = false;
 
         public Test(TestType testType)
 		{
@@ -362,7 +363,8 @@ namespace MelvoVio.EnglishEdge.UI
         /// <summary>
         /// Submit is disabled during the fetch so a second press cannot fetch again, and DoEvents
         /// lets the disabled state paint. A null question means the limit was reached or the fetch
-        /// failed.
+        /// failed. A failed fetch is tried once more; after that Submit is left to the user, so a
+        /// fetch that always fails does not recurse without end.
         /// </summary>
         private void FillNextQuestion()
         {   
@@ -378,8 +380,12 @@ namespace MelvoVio.EnglishEdge.UI
                 this.labelAnswerValue.Text = "None";
                 this.htmlViewer.Source = HTMLFormatter.FormatQuestion(question.Text, question.Options);
             }
-            else
+            else if (!retryingFetch)
+            {
+                retryingFetch = true;
                 this.MenuItemLeft_Click(null, null);
+                retryingFetch = false;
+            }
         }
         /// <summary>
         /// Only answers 1 to the option count are stored; 0 and out-of-range values are silently
@@ -852,7 +858,12 @@ namespace MelvoVio.EnglishEdge.UI
                         if (this.threadAbortRequest.Equals("true"))
                             break;
                     }
-                    lock (test)
+                    // Dispose may null the field after the check above, so the lock is taken on
+                    // the test as it was read, and the null check inside sees Dispose's change.
+                    MelvoVio.EnglishEdge.OM.Test current = test;
+                    if (current == null)
+                        break;
+                    lock (current)
                     {
                         if (test != null)
                         {
