@@ -124,15 +124,21 @@ namespace MelvoVio.EnglishEdge.UI
 
 		/// <summary>
 		/// The loop never goes through Application.Run, so the main form must be shown here. When
-		/// the loop ends, ExitThread runs.
+		/// the loop ends, or a handler throws out of it, ExitThread runs.
 		/// </summary>
 		private static bool RunMessageLoop()
 		{
 			if(mainForm!=null) mainForm.Show();
 			messageLoop = true;
-			while(Pump());
-			messageLoop = false;
-			ExitThread();
+			try
+			{
+				while(Pump());
+			}
+			finally
+			{
+				messageLoop = false;
+				ExitThread();
+			}
 			return true;
 		}
 
@@ -178,7 +184,7 @@ namespace MelvoVio.EnglishEdge.UI
 			}
 			catch{};
 			// This runs whether the loop returned or threw, because the catch swallows every
-			// exception.
+			// exception; ExitThread has run either way.
 			PostQuitMessage(-1);
 		}
 
@@ -196,10 +202,15 @@ namespace MelvoVio.EnglishEdge.UI
 		public static void DoEvents()
 		{
 			// A remove flag of 0 leaves the message queued, and Pump's GetMessage then takes it.
-			// If the queue is empty, this returns at once.
+			// If the queue is empty, this returns at once. A quit message taken here is posted
+			// again, so the main loop still ends.
 			while(PeekMessage(out msg, IntPtr.Zero, 0, 0, 0)) 
 			{
-				ApplicationEx.Pump(); 
+				if(!ApplicationEx.Pump())
+				{
+					PostQuitMessage(msg.wParam.ToInt32());
+					break;
+				}
 			}
 		}
 
