@@ -193,7 +193,9 @@ namespace MelvoVio.EnglishEdge.UI
 			Rectangle rect = this.rect;
 			rect.Width -= 1;//adjust to window size
 			rect.Inflate(-1,0);//adjust to ownerdrawn menu, not needed otherwise
-			graphics.DrawRectangle(new Pen(SystemColors.Highlight), rect);
+			Pen pen = new Pen(SystemColors.Highlight);
+			graphics.DrawRectangle(pen, rect);
+			pen.Dispose();
 		}
 	}
 }

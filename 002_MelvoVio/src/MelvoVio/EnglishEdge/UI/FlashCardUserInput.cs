@@ -90,6 +90,8 @@ namespace MelvoVio.EnglishEdge.UI {
         /// </summary>
         public char GetUserInput() {
             this.ShowDialog();
+            // The closed dialog handles no more messages.
+            ApplicationEx.RemoveMessageFilter(this);
             // GotFocus on the text box turns the soft keyboard on, so it is turned off once the
             // dialog is gone.
             inputPanel.Enabled = false;

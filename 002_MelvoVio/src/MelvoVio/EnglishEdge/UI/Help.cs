@@ -42,6 +42,7 @@ namespace MelvoVio.EnglishEdge.UI {
 
         #region "Dispose"
         protected override void Dispose(bool disposing) {
+            inputPanel.Dispose();
             base.Dispose(disposing);
         }
         #endregion

@@ -403,6 +403,7 @@ namespace MelvoVio.EnglishEdge.UI
 				ApplicationEx.DoEvents();
 				Help aboutForm = new Help();
 				aboutForm.ShowDialog();
+				aboutForm.Dispose();
 			}
 			catch
 			{}
@@ -415,6 +416,7 @@ namespace MelvoVio.EnglishEdge.UI
 				ApplicationEx.DoEvents();
 				About aboutForm = new About();
 				aboutForm.ShowDialog();
+				aboutForm.Dispose();
 			}
 			catch 
 			{}
