@@ -475,6 +475,8 @@ namespace MelvoVio.EnglishEdge.UI
                 WindowManager.Windows.CurrentWindow = CurrentWindow.None;
                 stateBag.Dispose();
                 ApplicationEx.DoEvents();
+                // Saved as every other Exit does, so the last card and My List are kept.
+                Initializer.SavePreferencesToFile();
                 Application.Exit();
             }
             catch { }
