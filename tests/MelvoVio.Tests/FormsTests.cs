@@ -22,11 +22,16 @@ namespace MelvoVio.Tests
 		// A key as the system queue brings it, picked up by ApplicationEx's loop.
 		private static void Press(Control control, Keys key)
 		{
+			Post(control, key);
+			ApplicationEx.DoEvents();
+		}
+
+		private static void Post(Control control, Keys key)
+		{
 			Assembly forms = typeof(Form).Assembly;
 			Type msg = forms.GetType("System.Windows.Forms.Msg");
 			forms.GetType("System.Windows.Forms.XplatUI").GetMethod("PostMessage", BindingFlags.Static | BindingFlags.NonPublic, null, new[] { typeof(IntPtr), msg, typeof(IntPtr), typeof(IntPtr) }, null)
 				.Invoke(null, new object[] { control.Handle, Enum.ToObject(msg, 0x100), (IntPtr)(int)key, IntPtr.Zero });
-			ApplicationEx.DoEvents();
 		}
 
 		[Fact]
@@ -59,6 +64,42 @@ namespace MelvoVio.Tests
 			WindowManager.Windows.CloseWindow("FlashCards");
 			WindowManager.Windows.CloseWindow("Home");
 			Assert.True(home.IsDisposed);
+		}
+
+		private class Throwing : IMessageFilter
+		{
+			public bool PreFilterMessage(ref Microsoft.WindowsCE.Forms.Message m)
+			{
+				throw new InvalidOperationException();
+			}
+		}
+
+		// Takes the queued messages up to a quit, if one is there.
+		private static bool TakeQuit()
+		{
+			object[] args = { null, IntPtr.Zero, 0u, 0u, 1u };
+			while ((bool)typeof(ApplicationEx).GetMethod("PeekMessage", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, args))
+				if (((SystemMessage)args[0]).message == 0x12)
+					return true;
+			return false;
+		}
+
+		[Fact]
+		public void TheLoopEndsWithTheMainFormDisposedWhenAHandlerThrowsAndDoEventsLeavesAQuitToTheLoop()
+		{
+			Form main = new Form();
+			Throwing throwing = new Throwing();
+			ApplicationEx.AddMessageFilter(WindowMessage.WM_KEYFIRST);
+			ApplicationEx.AddMessageHandler(throwing);
+			Post(main, Keys.A);
+			ApplicationEx.Run(main);
+			ApplicationEx.RemoveMessageFilter(throwing);
+			Assert.True(main.IsDisposed);
+			Assert.True(TakeQuit());
+
+			ApplicationEx.Exit();
+			ApplicationEx.DoEvents();
+			Assert.True(TakeQuit());
 		}
 
 		[Fact]
