@@ -736,6 +736,7 @@ namespace MelvoVio.EnglishEdge.UI
 				
 				// set the user input based on their input
 				flashCards.StartAlphabet = fci.GetUserInput();
+				fci.Dispose();
 
 				// check to see what the input was and if it was not
 				// canceled or the back button pressed, build a page

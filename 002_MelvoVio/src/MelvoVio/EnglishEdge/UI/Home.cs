@@ -257,6 +257,7 @@ namespace MelvoVio.EnglishEdge.UI
 					{
 						FlashCardUserInput userInput = new FlashCardUserInput();
 						c = userInput.GetUserInput();
+						userInput.Dispose();
 					}	
 					// '0' from the prompt cancels, and no window opens.
 					if (!c.Equals('0'))
