@@ -109,18 +109,17 @@ namespace MelvoVio.EnglishEdge.OM {
 		}
 
 		public bool Contains(int cardId) {
-			foreach(Card Card in this) {
-				if(Card != null && Card.CardId == cardId) {
+			foreach(Card card in this) {
+				if(card != null && card.CardId == cardId) {
 					return true;
 				}
 			}
 			return false;
 		}
 
-		public static Card GetCardById(int Id) {
-			string responseXml = FlashCards.FlashCardReader.GetCardById(Id);
-			Card Card = Deserialize(responseXml);
-			return Card;
+		public static Card GetCardById(int id) {
+			string responseXml = FlashCards.FlashCardReader.GetCardById(id);
+			return Deserialize(responseXml);
 		}
 
 		public static int GetCardCount() {
@@ -135,25 +134,25 @@ namespace MelvoVio.EnglishEdge.OM {
 		public void BufferCards() {
 			string responseXml;
 			// Next(1, CardCount + 1) yields 1 to CardCount; for 100 cards that is 1 to 100.
-			int Id = random.Next(1, FlashCards.CardCount + 1);
-			responseXml = FlashCards.FlashCardReader.GetCardById(Id);
+			int id = random.Next(1, FlashCards.CardCount + 1);
+			responseXml = FlashCards.FlashCardReader.GetCardById(id);
 			this.Add(Deserialize(responseXml));
 		}
 
 		public Card GetNextCard() {
 			string responseXml;
-			Card Card = null;
+			Card card = null;
 
 			if(isRandom == true) {
 				// At the end of the cache a fresh card is drawn, redrawing while the id is already
 				// cached, until the cache holds as many cards as there are; ids repeat after that,
 				// as BufferCards' do. Otherwise the position moves forward through cards seen before.
 				if(currentCard == this.Count) {
-					int Id = random.Next(1, FlashCards.CardCount + 1);
-					while(Contains(Id) && this.Count < FlashCards.CardCount) {
-						Id = random.Next(1, FlashCards.CardCount + 1);
+					int id = random.Next(1, FlashCards.CardCount + 1);
+					while(Contains(id) && this.Count < FlashCards.CardCount) {
+						id = random.Next(1, FlashCards.CardCount + 1);
 					}
-					responseXml = FlashCards.FlashCardReader.GetCardById(Id);
+					responseXml = FlashCards.FlashCardReader.GetCardById(id);
 					this.Add(Deserialize(responseXml));
 					currentCard++;
 				}
@@ -165,18 +164,18 @@ namespace MelvoVio.EnglishEdge.OM {
 			}
 
 			responseXml = FlashCards.FlashCardReader.GetNextCard();
-			Card = Deserialize(responseXml);
-			return Card;
+			card = Deserialize(responseXml);
+			return card;
 		}
 
 		public Card GetPreviousCard() {
 			string responseXml;
-			Card Card = null;
+			Card card = null;
 
 			if(isRandom == true) {
 				// On the first card, or before any, this returns null and the position stays put.
 				if(currentCard <= 1) {
-					return Card;
+					return card;
 				}
 				else {
 					currentCard--;
@@ -185,8 +184,8 @@ namespace MelvoVio.EnglishEdge.OM {
 			}
 
 			responseXml = FlashCards.FlashCardReader.GetPreviousCard();
-			Card = Deserialize(responseXml);
-			return Card;
+			card = Deserialize(responseXml);
+			return card;
 		}
 
 		/// <summary>

@@ -79,8 +79,7 @@ namespace MelvoVio.EnglishEdge.OM {
 			get {
 				// Returns null when there are no questions. If questions were added but none is
 				// current yet (index -1), the indexer throws.
-				int Question = this.TotalQuestions;
-				if(Question == 0) {
+				if(this.TotalQuestions == 0) {
 					return null;
 				}
 

@@ -235,13 +235,13 @@ namespace MelvoVio.EnglishEdge.DatabaseProvider
         /// Ids are 1-based. An out-of-range id, a malformed file or any exception gives null. The
         /// primary file is closed in every case, and the secondary reader stays open for stepping.
         /// </summary>
-        public string GetCardById(int Id)
+        public string GetCardById(int id)
         {
 
             try
             {
 
-                if (Id < 0)
+                if (id < 0)
                 {
                     return null;
                 }
@@ -253,7 +253,7 @@ namespace MelvoVio.EnglishEdge.DatabaseProvider
                 long lastBaseOffset = 0;
                 int numberOfEntries = 0;
 
-                // After the loop, cursorId is the last id of the block holding Id, lastBaseOffset
+                // After the loop, cursorId is the last id of the block holding id, lastBaseOffset
                 // is that block's first secondary line, and baseOffset is the first line after the
                 // block.
                 while (!PrimaryEOF)
@@ -263,7 +263,7 @@ namespace MelvoVio.EnglishEdge.DatabaseProvider
 
                     baseOffset = Convert.ToInt64(fields[1]);
 
-                    if (Id <= cursorId) break;
+                    if (id <= cursorId) break;
 
                     numberOfEntries = Convert.ToInt32(fields[2]);
                     cursorId += numberOfEntries;
@@ -278,40 +278,40 @@ namespace MelvoVio.EnglishEdge.DatabaseProvider
                 if (PrimaryEOF && baseOffset.Equals(lastBaseOffset))
                     baseOffset = secondaryFile.Length;
 
-                // Id is beyond the total card count.
-                if (Id > cursorId)
+                // The id is beyond the total card count.
+                if (id > cursorId)
                     return null; //ID out of range
 
                 ClosePrimary();
 
                 //If ID belongs to highest ID of that base char, unless that is the last card of
                 //the file, which the backward read below reaches from the end
-                if (Id.Equals(cursorId) && baseOffset < secondaryFile.Length)
+                if (id.Equals(cursorId) && baseOffset < secondaryFile.Length)
                 {
                     secondaryFile.Position = baseOffset;
                     secondaryFile.ReadLine();
 
-                    // GetPreviousCard decrements cardId, so it starts one above Id.
-                    cardId = Id + 1;
+                    // GetPreviousCard decrements cardId, so it starts one above id.
+                    cardId = id + 1;
                     String line = GetPreviousCard();
 
                     if (line == null || line.Equals(string.Empty))
                         return null;
 
-                    cardId = Id;
+                    cardId = id;
                     return line;
                 }
 
-                // There are three ways to reach Id, and the one with the fewest line reads wins:
+                // There are three ways to reach id, and the one with the fewest line reads wins:
                 // forward from the block start, backward from the next block's start, or from the
-                // current position. With block ids 21..30 and Id 23, forward takes 3 reads and
+                // current position. With block ids 21..30 and id 23, forward takes 3 reads and
                 // backward takes 8. Ties go to the earlier candidate because the comparisons are
                 // strict. The reader sits just after card cardId, so going back from there, as
                 // for the same id, takes one reverse read more than the distance.
                 bool readForward=true;
-                long numberToJumpForward = Id - (cursorId - numberOfEntries);
-                long numberToJumpBackward = cursorId + 1 - Id;
-                long numberToJumpFromCurrentPosition = Id > cardId ? Id - cardId : Id - cardId - 1;
+                long numberToJumpForward = id - (cursorId - numberOfEntries);
+                long numberToJumpBackward = cursorId + 1 - id;
+                long numberToJumpFromCurrentPosition = id > cardId ? id - cardId : id - cardId - 1;
                 long baseIDjumpOffset = 0;
 
                 long minValue = Int64.MaxValue;
@@ -363,7 +363,7 @@ namespace MelvoVio.EnglishEdge.DatabaseProvider
                 if (innerLine == null || innerLine.Equals(string.Empty))
                     return null;
 
-                cardId = Id;
+                cardId = id;
 
                 lastReadCharCount = secondaryFile.FileEncoding.GetByteCount(innerLine)+2;
                 string[] innerFields = innerLine.Split(new char[] { ',' });
