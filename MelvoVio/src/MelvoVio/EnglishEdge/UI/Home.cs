@@ -24,7 +24,7 @@ namespace MelvoVio.EnglishEdge.UI
 		private System.Windows.Forms.MenuItem menuItemHelp;
 		private System.Windows.Forms.MenuItem menuItemAbout;
 		private System.Windows.Forms.MenuItem menuItemExit;
-		private System.Windows.Forms.MenuItem menuItemTwo;
+		private System.Windows.Forms.MenuItem menuItemSeparator;
 
 		private System.Windows.Forms.Panel panelSplash;
 		private System.Windows.Forms.PictureBox pictureBoxSplash;
@@ -124,7 +124,7 @@ namespace MelvoVio.EnglishEdge.UI
 			this.menuItemRight = new System.Windows.Forms.MenuItem();
 			this.menuItemHelp = new System.Windows.Forms.MenuItem();
 			this.menuItemAbout = new System.Windows.Forms.MenuItem();
-			this.menuItemTwo = new System.Windows.Forms.MenuItem();
+			this.menuItemSeparator = new System.Windows.Forms.MenuItem();
 			this.menuItemExit = new System.Windows.Forms.MenuItem();
 			this.panelHeader = new System.Windows.Forms.Panel();
 			this.labelHeader = new System.Windows.Forms.Label();
@@ -147,7 +147,7 @@ namespace MelvoVio.EnglishEdge.UI
 			this.menuItemRight.Enabled = false;
 			this.menuItemRight.MenuItems.Add(this.menuItemHelp);
 			this.menuItemRight.MenuItems.Add(this.menuItemAbout);
-			this.menuItemRight.MenuItems.Add(this.menuItemTwo);
+			this.menuItemRight.MenuItems.Add(this.menuItemSeparator);
 			this.menuItemRight.MenuItems.Add(this.menuItemExit);
 			this.menuItemRight.Text = "Menu";
 
@@ -159,8 +159,8 @@ namespace MelvoVio.EnglishEdge.UI
 			this.menuItemAbout.Text = "About";
 			this.menuItemAbout.Click += new System.EventHandler(this.MenuItemAbout_Click);
 
-			// menuItemTwo
-			this.menuItemTwo.Text = "-";
+			// menuItemSeparator
+			this.menuItemSeparator.Text = "-";
 
 			// menuItemExit
 			this.menuItemExit.Text = "Exit";
@@ -284,19 +284,19 @@ namespace MelvoVio.EnglishEdge.UI
 					break;
 				case "FlashCards (Random)":
 					Cursor.Current = Cursors.WaitCursor;
-					OM.FlashCards flashcards1 = new OM.FlashCards();
-					flashcards1.IsRandom = true;
+					OM.FlashCards randomFlashcards = new OM.FlashCards();
+					randomFlashcards.IsRandom = true;
 					if (WindowManager.Windows.DoesWindowExist("FlashCards"))
 					{
 						((FlashCards)WindowManager.Windows.GetWindow("FlashCards"))
-							.BuildPage(flashcards1);
+							.BuildPage(randomFlashcards);
 						WindowManager.Windows.ShowWindow("FlashCards", CurrentWindow.FlashCards);
 					}
 					else
 					{
 						WindowManager.Windows.NewWindow(new FlashCards());
 						((FlashCards)WindowManager.Windows.GetWindow("FlashCards"))
-							.BuildPage(flashcards1);
+							.BuildPage(randomFlashcards);
 						WindowManager.Windows.ShowWindow("FlashCards", CurrentWindow.FlashCards);
 					}
 					Cursor.Current = Cursors.Default;
@@ -402,9 +402,9 @@ namespace MelvoVio.EnglishEdge.UI
 			try
 			{
 				ApplicationEx.DoEvents();
-				Help aboutForm = new Help();
-				aboutForm.ShowDialog();
-				aboutForm.Dispose();
+				Help helpForm = new Help();
+				helpForm.ShowDialog();
+				helpForm.Dispose();
 			}
 			catch
 			{}

@@ -82,14 +82,14 @@ namespace MelvoVio.EnglishEdge.UI
 										return;
 									}
 								}
-								Card t = new Card();
+								Card card = new Card();
 								if(grandChild.Name.Equals("card"))
 								{
-									t.CardId = Convert.ToInt32(grandChild.Attributes["id"].Value);
-									t.Text = grandChild.Attributes["word"].Value;
-									t.Options = LoadOptionList(grandChild.Attributes["desc"].Value);
+									card.CardId = Convert.ToInt32(grandChild.Attributes["id"].Value);
+									card.Text = grandChild.Attributes["word"].Value;
+									card.Options = LoadOptionList(grandChild.Attributes["desc"].Value);
 								}
-								Global.MyList.Add(t); 
+								Global.MyList.Add(card); 
 							}
 						}
 					}
@@ -152,19 +152,19 @@ namespace MelvoVio.EnglishEdge.UI
 									XmlNode outerNode;
 									XmlAttribute attribute;
 							
-									foreach(Card t in Global.MyList)
+									foreach(Card card in Global.MyList)
 									{
 										outerNode = doc.CreateNode(XmlNodeType.Element,"card","");
 										attribute = doc.CreateAttribute("id"); 
-										attribute.Value = Convert.ToString(t.CardId); 
+										attribute.Value = Convert.ToString(card.CardId); 
 										outerNode.Attributes.Append(attribute); 
 										
 										attribute = doc.CreateAttribute("word"); 
-										attribute.Value = t.Text; 
+										attribute.Value = card.Text; 
 										outerNode.Attributes.Append(attribute); 
 
 										attribute = doc.CreateAttribute("desc"); 
-										attribute.Value = SaveOptionList(t.Options); 
+										attribute.Value = SaveOptionList(card.Options); 
 										outerNode.Attributes.Append(attribute); 
 										e.AppendChild(outerNode);
 									}

@@ -16,7 +16,7 @@ namespace MelvoVio.EnglishEdge.UI
         private MenuItem menuItemRight;
         private MenuItem menuItemEndTest;
         private MenuItem menuItemExit;
-        private MenuItem menuItemSeperator;
+        private MenuItem menuItemSeparator;
         private Panel panelHeader;
         private Label labelHeader;
         private Panel panelRuler;
@@ -35,7 +35,7 @@ namespace MelvoVio.EnglishEdge.UI
 		private Label labelAnswerTitle;
 		private Label labelAnswerValue;
 		private Label labelTestFinished;
-        private Panel panelTestFinishedorder;
+        private Panel panelTestFinishedBorder;
         private Panel panelTestFinished;
         private Panel panelTop;
         private Panel panelBottom;
@@ -107,7 +107,7 @@ namespace MelvoVio.EnglishEdge.UI
             this.menuItemLeft = new System.Windows.Forms.MenuItem();
             this.menuItemRight = new System.Windows.Forms.MenuItem();
             this.menuItemEndTest = new System.Windows.Forms.MenuItem();
-            this.menuItemSeperator = new System.Windows.Forms.MenuItem();
+            this.menuItemSeparator = new System.Windows.Forms.MenuItem();
             this.menuItemExit = new System.Windows.Forms.MenuItem();
             this.panelHeader = new System.Windows.Forms.Panel();
             this.labelHeader = new System.Windows.Forms.Label();
@@ -125,7 +125,7 @@ namespace MelvoVio.EnglishEdge.UI
             this.labelTimerSettings = new System.Windows.Forms.Label();
             this.panelSettings = new System.Windows.Forms.Panel();
             this.labelSettings = new System.Windows.Forms.Label();
-            this.panelTestFinishedorder = new System.Windows.Forms.Panel();
+            this.panelTestFinishedBorder = new System.Windows.Forms.Panel();
             this.panelTestFinished = new System.Windows.Forms.Panel();
             this.labelTestFinished = new System.Windows.Forms.Label();
             this.labelQuestionsSettings = new System.Windows.Forms.Label();
@@ -145,7 +145,7 @@ namespace MelvoVio.EnglishEdge.UI
             // menuItemRight
             // 
             this.menuItemRight.MenuItems.Add(this.menuItemEndTest);
-            this.menuItemRight.MenuItems.Add(this.menuItemSeperator);
+            this.menuItemRight.MenuItems.Add(this.menuItemSeparator);
             this.menuItemRight.MenuItems.Add(this.menuItemExit);
             this.menuItemRight.Text = "Menu";
             // 
@@ -154,9 +154,9 @@ namespace MelvoVio.EnglishEdge.UI
             this.menuItemEndTest.Text = "Cancel Test";
             this.menuItemEndTest.Click += new System.EventHandler(this.MenuItemEndTest_Click);
             // 
-            // menuItemSeperator
+            // menuItemSeparator
             // 
-            this.menuItemSeperator.Text = "-";
+            this.menuItemSeparator.Text = "-";
             // 
             // menuItemExit
             // 
@@ -189,7 +189,7 @@ namespace MelvoVio.EnglishEdge.UI
             this.panelBody.Controls.Add(this.panelRuler);
             this.panelBody.Controls.Add(this.panelTest);
             this.panelBody.Controls.Add(this.panelSettings);
-            this.panelBody.Controls.Add(this.panelTestFinishedorder);
+            this.panelBody.Controls.Add(this.panelTestFinishedBorder);
             this.panelBody.Size = new System.Drawing.Size(240, 282);
             // 
             // panelTest
@@ -288,12 +288,12 @@ namespace MelvoVio.EnglishEdge.UI
             this.labelSettings.Size = new System.Drawing.Size(154, 16);
             this.labelSettings.Text = "Test Settings:";
             // 
-            // panelTestFinishedorder
+            // panelTestFinishedBorder
             // 
-            this.panelTestFinishedorder.BackColor = System.Drawing.Color.Black;
-            this.panelTestFinishedorder.Controls.Add(this.panelTestFinished);
-            this.panelTestFinishedorder.Location = new System.Drawing.Point(62, 90);
-            this.panelTestFinishedorder.Size = new System.Drawing.Size(116, 24);
+            this.panelTestFinishedBorder.BackColor = System.Drawing.Color.Black;
+            this.panelTestFinishedBorder.Controls.Add(this.panelTestFinished);
+            this.panelTestFinishedBorder.Location = new System.Drawing.Point(62, 90);
+            this.panelTestFinishedBorder.Size = new System.Drawing.Size(116, 24);
             // 
             // panelTestFinished
             // 
@@ -422,7 +422,7 @@ namespace MelvoVio.EnglishEdge.UI
                 Cursor.Current = Cursors.Default;
                 // The finished overlay stays behind the panels until OnTestFinished brings it
                 // forward.
-                panelTestFinishedorder.SendToBack();
+                panelTestFinishedBorder.SendToBack();
             }
             catch { }
 
@@ -508,7 +508,7 @@ namespace MelvoVio.EnglishEdge.UI
                 else
                     labelTestFinished.Text = "Test Cancelled!";
 
-                panelTestFinishedorder.BringToFront();
+                panelTestFinishedBorder.BringToFront();
                 ApplicationEx.DoEvents();
                 Cursor.Current = Cursors.WaitCursor;
 
