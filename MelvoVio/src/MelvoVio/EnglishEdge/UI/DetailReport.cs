@@ -99,7 +99,7 @@ namespace MelvoVio.EnglishEdge.UI
 					break;
 				case WindowMessage.WM_HIBERNATE:
 					// Only closes itself when it is not the window in front.
-					if (!(((CurrentWindow) WindowManager.Windows.CurrentWindow).Equals(CurrentWindow.DetailReport)))
+					if (!(WindowManager.Windows.CurrentWindow.Equals(CurrentWindow.DetailReport)))
 					{
 						WindowManager.Windows.CloseWindow(CurrentWindow.DetailReport.ToString());
 					}
@@ -164,7 +164,7 @@ namespace MelvoVio.EnglishEdge.UI
 
 						// Navigation only acts while this report is current, since other windows'
 						// keys arrive here too.
-						if (((CurrentWindow) WindowManager.Windows.CurrentWindow).Equals(CurrentWindow.DetailReport))
+						if (WindowManager.Windows.CurrentWindow.Equals(CurrentWindow.DetailReport))
 						{
 							if (((int) m.WParam) != (int) HardwareKeys.ButtonLeft)
 							{

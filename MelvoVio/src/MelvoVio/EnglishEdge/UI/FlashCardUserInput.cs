@@ -47,28 +47,28 @@ namespace MelvoVio.EnglishEdge.UI {
                 case WindowMessage.WM_CLOSE:
                     this.Close();
                     break;
-                // Codes 17 and 16 must arrive back to back, in either order, to set controlKey; a
-                // following code 81 then saves preferences and exits. Code 17 always leaves
-                // keyValue at 17, because it also falls into the else branch below.
+                // Control and Shift must arrive back to back, in either order, to set controlKey;
+                // a following Q then saves preferences and exits. Control always leaves keyValue
+                // at Control, because it also falls into the else branch below.
                 case WindowMessage.WM_KEYFIRST:
-                    if(((IntPtr) m.WParam).ToInt32() == 17) {
-                        if(keyValue == 16) {
+                    if(m.WParam.ToInt32() == (int) Keys.ControlKey) {
+                        if(keyValue == (int) Keys.ShiftKey) {
                             controlKey = true;
                         } else {
-                            keyValue = ((IntPtr) m.WParam).ToInt32();
+                            keyValue = m.WParam.ToInt32();
                             controlKey = false;
                         }
                     }
-                    if(((IntPtr) m.WParam).ToInt32() == 16) {
-                        if(keyValue == 17) {
+                    if(m.WParam.ToInt32() == (int) Keys.ShiftKey) {
+                        if(keyValue == (int) Keys.ControlKey) {
                             controlKey = true;
                         } else {
-                            keyValue = ((IntPtr) m.WParam).ToInt32();
+                            keyValue = m.WParam.ToInt32();
                             controlKey = false;
                         }
                     } else {
-                        keyValue = ((IntPtr) m.WParam).ToInt32();
-                        if(keyValue == 81 && controlKey) {
+                        keyValue = m.WParam.ToInt32();
+                        if(keyValue == (int) Keys.Q && controlKey) {
                             Initializer.SavePreferencesToFile();
                             Application.Exit();
                         }

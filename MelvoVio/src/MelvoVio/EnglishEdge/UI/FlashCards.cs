@@ -109,7 +109,7 @@ namespace MelvoVio.EnglishEdge.UI
                     // backButtonClicked starts true and flips on every matching hotkey message.
                     // Previous therefore runs on every second such message, and only while it is
                     // enabled.
-                    if (m.WParam.ToInt32().Equals(2) && this.windowHandle.Equals(m.HWnd))
+                    if (m.WParam.ToInt32().Equals((int)HardwareKeys.ButtonLeft) && this.windowHandle.Equals(m.HWnd))
                     {
                         // toggle back state
                         this.backButtonClicked = !this.backButtonClicked;
@@ -131,12 +131,12 @@ namespace MelvoVio.EnglishEdge.UI
                     {
                         #region Initialize Control Key Processing
 
-                        // A 17 that follows a 16, or a 16 that follows a 17, sets controlKey. Any
-                        // other pairing stores the key and clears it. Other keys leave controlKey
-                        // unchanged.
-                        if (m.WParam.ToInt32().Equals(17))
+                        // A Control that follows a Shift, or a Shift that follows a Control, sets
+                        // controlKey. Any other pairing stores the key and clears it. Other keys
+                        // leave controlKey unchanged.
+                        if (m.WParam.ToInt32().Equals((int)Keys.ControlKey))
                         {
-                            if (this.keyValue.Equals(16))
+                            if (this.keyValue.Equals((int)Keys.ShiftKey))
                             {
                                 this.controlKey = true;
                             }
@@ -147,9 +147,9 @@ namespace MelvoVio.EnglishEdge.UI
                             }
                         }
 
-                        if (m.WParam.ToInt32().Equals(16))
+                        if (m.WParam.ToInt32().Equals((int)Keys.ShiftKey))
                         {
-                            if (this.keyValue.Equals(17))
+                            if (this.keyValue.Equals((int)Keys.ControlKey))
                             {
                                 this.controlKey = true;
                             }
@@ -164,9 +164,9 @@ namespace MelvoVio.EnglishEdge.UI
                             // store the last key value
                             this.keyValue = m.WParam.ToInt32();
 
-                            // A 0x51 arriving while controlKey is set exits the application, the
+                            // A Q arriving while controlKey is set exits the application, the
                             // same as the Exit menu item.
-                            if (this.keyValue.Equals(0x51) && this.controlKey)
+                            if (this.keyValue.Equals((int)Keys.Q) && this.controlKey)
                             {
                                 this.MenuItemExit_Click(null, null);
                             }

@@ -60,40 +60,40 @@ namespace MelvoVio.EnglishEdge.UI
 					Initializer.SavePreferencesToFile();
 					break;
 				case WindowMessage.WM_HOTKEY:
-					// Returning true swallows hotkey 2 only when it is aimed at this form. Other
-					// hotkeys pass through.
-					if (((IntPtr)m.WParam).ToInt32() == 2 && windowHandle.Equals(m.HWnd))
+					// Returning true swallows the back key only when it is aimed at this form.
+					// Other hotkeys pass through.
+					if (m.WParam.ToInt32() == (int)HardwareKeys.ButtonLeft && windowHandle.Equals(m.HWnd))
 					{ return true; }
 					break;
 				case WindowMessage.WM_KEYFIRST:
 					#region Capture Keyboard Messages
 					// Exit needs Control and Shift pressed one after the other, in either order,
-					// and then key code 81. The first of the two is remembered in keyValue; the
-					// second sets controlKey.
-					if (((IntPtr)m.WParam).ToInt32() == 17) // Control key
+					// and then Q. The first of the two is remembered in keyValue; the second sets
+					// controlKey.
+					if (m.WParam.ToInt32() == (int)Keys.ControlKey)
 					{
-						if (keyValue == 16)
+						if (keyValue == (int)Keys.ShiftKey)
 						{ controlKey = true; }
 						else
 						{
-							keyValue = ((IntPtr)m.WParam).ToInt32();
+							keyValue = m.WParam.ToInt32();
 							controlKey = false;
 						}
 					}
-					if (((IntPtr)m.WParam).ToInt32() == 16) // Shift key
+					if (m.WParam.ToInt32() == (int)Keys.ShiftKey)
 					{
-						if (keyValue == 17)
+						if (keyValue == (int)Keys.ControlKey)
 						{ controlKey = true; }
 						else
 						{
-							keyValue = ((IntPtr)m.WParam).ToInt32();
+							keyValue = m.WParam.ToInt32();
 							controlKey = false;
 						}
 					}
 					else
 					{
-						keyValue = ((IntPtr)m.WParam).ToInt32();
-						if (keyValue == 81 && controlKey)
+						keyValue = m.WParam.ToInt32();
+						if (keyValue == (int)Keys.Q && controlKey)
 						{
 							MenuItemExit_Click(null, null);
 						}

@@ -164,7 +164,7 @@ namespace MelvoVio.EnglishEdge.UI
 						{
 							keyValue = m.WParam.ToInt32();
 							//handle shortcut key here.
-							if (keyValue == 81 && controlKey)
+							if (keyValue == (int)Keys.Q && controlKey)
 							{
 								MenuItemExit_Click(null, null);
 							}

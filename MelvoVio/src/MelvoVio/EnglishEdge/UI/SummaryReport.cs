@@ -73,7 +73,7 @@ namespace MelvoVio.EnglishEdge.UI
 					WindowManager.Windows.CloseWindow(CurrentWindow.SummaryReport.ToString());
 					break;
 				case WindowMessage.WM_HIBERNATE:
-					if (!(((CurrentWindow) WindowManager.Windows.CurrentWindow).Equals(CurrentWindow.SummaryReport)))
+					if (!(WindowManager.Windows.CurrentWindow.Equals(CurrentWindow.SummaryReport)))
 					{
 						WindowManager.Windows.CloseWindow(CurrentWindow.SummaryReport.ToString());
 					}
