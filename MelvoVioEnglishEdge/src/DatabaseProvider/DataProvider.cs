@@ -175,10 +175,10 @@ namespace MelvoVio.EnglishEdge.DatabaseProvider
                 long prevPosition = secondaryFile.Position;
 
                 line = secondaryFile.ReadLine();
-                string[] temp = line.Split(new char[] { ',' });
-                if (temp.Length < 2)
+                string[] nextFields = line.Split(new char[] { ',' });
+                if (nextFields.Length < 2)
                     throw new Exception("Secondary file has invalid entries at offset " + offset.ToString());
-                bufferSize = Convert.ToInt32(Convert.ToInt64(temp[1]) - offset) - 2;
+                bufferSize = Convert.ToInt32(Convert.ToInt64(nextFields[1]) - offset) - 2;
 
                 secondaryFile.Position = prevPosition;
             } else

@@ -1044,7 +1044,7 @@ namespace MelvoVio.EnglishEdge.UI
             }
             public MelvoVio.EnglishEdge.OM.Test EndTest()
             {
-                MelvoVio.EnglishEdge.OM.Test temp = this.test;
+                MelvoVio.EnglishEdge.OM.Test endedTest = this.test;
                 if (this.test != null)
                 {
                     // The absolute difference gives elapsed seconds either way. A timed test of
@@ -1054,7 +1054,7 @@ namespace MelvoVio.EnglishEdge.UI
                     // Dispose nulls test, so a second EndTest returns null.
                     this.Dispose();
                 }
-                return temp;
+                return endedTest;
             }
             public int ChangeTimer(bool nextValue)
             {
